@@ -761,19 +761,16 @@ namespace GpsTest
                             // made without a fix, or while the GPS is switched off, still fires
                             // once a fix is held. The difference is a plain subtraction, so 355°
                             // against 5° counts as 350°.
+                            this.kutKretanja = position.Heading.ToString();
                             if ((zadnjiKutKretanja - position.Heading) > 15 || (zadnjiKutKretanja - position.Heading) < -15)
                             {
                                 if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
                                 {
                                     zadnjiKutKretanja = position.Heading;
-                                    // kutKretanja is updated after this call, so the row stores
-                                    // the heading from the previous update, not the heading that
-                                    // triggered it.
                                     this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja.ToString(), sateliti.ToString(), brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
                                     Other.upisLog("EVENT: angle > 15");
                                 }
                             }
-                            this.kutKretanja = position.Heading.ToString();
                             this.lblAngle.Text = position.Heading.ToString("0") + " °";
                         }
                         else
@@ -1109,6 +1106,8 @@ namespace GpsTest
                     System.IO.StreamReader objReader = new System.IO.StreamReader(objStream, System.Text.Encoding.UTF8);
 
                     string sLine = objReader.ReadToEnd();
+
+                    wrGETURL.Abort();
                     // Any non-empty reply is taken as the object id. An empty reply or a failure
                     // sets konekcijaNaBazu to false and returns "".
                     if (!sLine.ToString().Equals(""))
@@ -1470,6 +1469,7 @@ namespace GpsTest
                 this.lblSpeed.Text = brzina.ToString("0.0").Replace(",", ".");
                 visina = GPSdirect.altitude;
                 this.lblAltitude.Text = visina.ToString("0") + " m";
+                this.kutKretanja = GPSdirect.angle.ToString();
                 if ((zadnjiKutKretanja - GPSdirect.angle) > 15 || (zadnjiKutKretanja - GPSdirect.angle) < -15)
                 {
                     if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
@@ -1479,7 +1479,6 @@ namespace GpsTest
                         Other.upisLog("EVENT: angle > 15");
                     }
                 }
-                this.kutKretanja = GPSdirect.angle.ToString();
                 this.lblAngle.Text = GPSdirect.angle.ToString("0") + " °";
 
                 //EVENT '3': Upis svakih 100 m
