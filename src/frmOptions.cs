@@ -97,6 +97,8 @@ namespace GpsSample
 			// 
 			// frmOptions
 			// 
+			this.AutoScaleDimensions = new System.Drawing.SizeF(192F, 192F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			this.BackColor = System.Drawing.Color.White;
 			this.ClientSize = new System.Drawing.Size(480, 536);
 			this.Controls.Add(this.chkClearData);
