@@ -74,7 +74,6 @@ namespace GpsTest
 	{
 		public event LocationChangedEventHandler LocationChanged;
 		public event DeviceStateChangedEventHandler DeviceStateChanged;
-		private Thread thread;
 		private volatile bool opened = false;
 
 		public bool Opened { get { return opened; } }
@@ -83,7 +82,7 @@ namespace GpsTest
 		{
 			if (opened) return;
 			opened = true;
-			thread = new Thread(new ThreadStart(Run));
+			Thread thread = new Thread(new ThreadStart(Run));
 			thread.IsBackground = true;
 			thread.Start();
 		}
