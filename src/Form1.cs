@@ -35,6 +35,7 @@ namespace GpsTest
         public static float brzina = 0;
         public static string lokacija = "";
         private static Boolean AktivnostThreada1 = false;
+        private static object slanjeLock = new object();
         private System.Windows.Forms.MenuItem exitMenuItem;
         private System.Windows.Forms.MainMenu mainMenu1;
         private System.Windows.Forms.MenuItem menuItem2;
@@ -759,10 +760,10 @@ namespace GpsTest
                         {
                             // The reference heading moves only when a point is written. A turn
                             // made without a fix, or while the GPS is switched off, still fires
-                            // once a fix is held. The difference is a plain subtraction, so 355°
-                            // against 5° counts as 350°.
+                            // once a fix is held. The difference is taken around the circle, so
+                            // 355° against 5° counts as 10°.
                             this.kutKretanja = position.Heading.ToString();
-                            if ((zadnjiKutKretanja - position.Heading) > 15 || (zadnjiKutKretanja - position.Heading) < -15)
+                            if (Math.IEEERemainder(zadnjiKutKretanja - position.Heading, 360) > 15 || Math.IEEERemainder(zadnjiKutKretanja - position.Heading, 360) < -15)
                             {
                                 if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
                                 {
@@ -884,9 +885,10 @@ namespace GpsTest
 
         private void getIMEI()
         {
+            OpenNETCF.Tapi.Tapi tapi = null;
             try
             {
-                OpenNETCF.Tapi.Tapi tapi = new OpenNETCF.Tapi.Tapi();
+                tapi = new OpenNETCF.Tapi.Tapi();
                 tapi.Initialize();
                 OpenNETCF.Tapi.Line line = tapi.CreateLine(0, OpenNETCF.Tapi.LINEMEDIAMODE.INTERACTIVEVOICE, OpenNETCF.Tapi.LINECALLPRIVILEGE.MONITOR);
                 byte[] data = new byte[512];
@@ -908,11 +910,9 @@ namespace GpsTest
                 IMEIUredjaja = sResult;
                 lblIMEI.Text = this.IMEIUredjaja;
                 Other.upisLog("Get IMEI = " + this.IMEIUredjaja);
-
-                tapi.Shutdown();
-                tapi = null;
             }
             catch (Exception ex) { Other.upisLog("err9: " + ex.Message + "\n" + ex.StackTrace); }
+            finally { if (tapi != null) tapi.Shutdown(); }
         }
 		
 		private void status_ParentChanged(object sender, EventArgs e)
@@ -1046,6 +1046,8 @@ namespace GpsTest
 
                     string sLine = objReader.ReadToEnd();
 
+                    wrGETURL.Abort();
+
                     System.IO.StringReader xmlStream = new System.IO.StringReader(sLine);
                     DataSet ds = new DataSet();
                     ds.ReadXml(xmlStream);
@@ -1055,7 +1057,6 @@ namespace GpsTest
                     // lookup throws and "" is returned.
                     int status = int.Parse((string)ds.Tables["Status"].Rows[0]["code"]);
 
-                    wrGETURL.Abort();
                     wrGETURL = null;
 
                     if (status == 200)
@@ -1131,6 +1132,9 @@ namespace GpsTest
             {
                 idObjekta = getIdObjekta();
             }
+            // One pass at a time, so the upload thread and the exit path never send the same rows.
+            // Other.conn is locked only for each use, so the UI thread still writes rows meanwhile.
+            lock (slanjeLock)
             if (Options.internet && !idObjekta.Equals(""))
             {
                 SqlCeDataAdapter da = new SqlCeDataAdapter("SELECT * FROM Data", Other.conn);
@@ -1138,7 +1142,7 @@ namespace GpsTest
                 SqlCeCommandBuilder cb = new SqlCeCommandBuilder(da);
                 DataTable dt = new DataTable();
                 dt.Clear();
-                da.Fill(dt);
+                lock (Other.conn) da.Fill(dt);
                 try
                 {
                     foreach (DataRow drTemp in dt.Rows)
@@ -1186,7 +1190,7 @@ namespace GpsTest
                     // Deleted rows are removed from the local database only by Update. Rows
                     // already accepted before a failure are still removed by the Update after the
                     // catch.
-                    da.Update(dt);
+                    lock (Other.conn) da.Update(dt);
                     // Returns true only when every row was tried without an exception. Rows the
                     // server rejected stay in the table even then.
                     return true;
@@ -1196,7 +1200,7 @@ namespace GpsTest
                     Other.upisLog("err13: " + err.Message + "\n" + err.StackTrace);
                     konekcijaNaBazu = false;
                 }
-                da.Update(dt);
+                lock (Other.conn) da.Update(dt);
             }
             return false;
         }
@@ -1215,7 +1219,7 @@ namespace GpsTest
                     DataTable dt = new DataTable();
                     dt.Clear();
                     // Only the schema is loaded, so appending a row does not read the whole table.
-                    da.FillSchema(dt, SchemaType.Source);
+                    lock (Other.conn) da.FillSchema(dt, SchemaType.Source);
 
                     // The row holds a ready-made query string. upisuBazu appends it unchanged to
                     // the upload URL.
@@ -1229,7 +1233,7 @@ namespace GpsTest
                     DataRow newDataRow = dt.NewRow();
                     newDataRow["Data"] = zapis;
                     dt.Rows.Add(newDataRow);
-                    da.Update(dt);
+                    lock (Other.conn) da.Update(dt);
 
                     upisRedauDatoteku++;
                     Other.upisLog("Local write = " + zapis);
@@ -1338,6 +1342,7 @@ namespace GpsTest
                 {
                     GPSSetting.DeleteValue("Redirect");
                 }
+                GPSSetting.Close();
             }
             catch (Exception) { /* no admin rights*/ }
         }
@@ -1470,7 +1475,7 @@ namespace GpsTest
                 visina = GPSdirect.altitude;
                 this.lblAltitude.Text = visina.ToString("0") + " m";
                 this.kutKretanja = GPSdirect.angle.ToString();
-                if ((zadnjiKutKretanja - GPSdirect.angle) > 15 || (zadnjiKutKretanja - GPSdirect.angle) < -15)
+                if (Math.IEEERemainder(zadnjiKutKretanja - GPSdirect.angle, 360) > 15 || Math.IEEERemainder(zadnjiKutKretanja - GPSdirect.angle, 360) < -15)
                 {
                     if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
                     {

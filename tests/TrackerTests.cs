@@ -216,13 +216,20 @@ namespace GpsTracker.Tests
 			Call("UpdateData", null, EventArgs.Empty);
 			Assert.AreEqual("(1/2)", Text("lblData"));
 			Assert.AreNotEqual("No update", Text("lblDataUpdate"));
+			// The upload thread and the exit path at once: each row is sent once.
+			for (int i = 0; i < 20; i++) Call("timer1_Tick", null, EventArgs.Empty);
+			Call("timer2_Tick", null, EventArgs.Empty);
+			Assert.IsTrue(form.upisuBazu());
+			Assert.IsTrue(Until(() => Log().Contains("Thread1 end") && !(bool)Field(form, "AktivnostThreada1"), 30000));
+			Assert.AreEqual(21, File.ReadAllLines(received).Length);
+			Assert.AreEqual(1, Rows().Length);
 			form.Close();
 
 			Environment.SetEnvironmentVariable("IMEI", "111111111111111");
 			Start();
 			Assert.IsFalse(form.upisuBazu());
 			Assert.AreEqual(1, Rows().Length);
-			Assert.AreEqual(1, File.ReadAllLines(received).Length);
+			Assert.AreEqual(21, File.ReadAllLines(received).Length);
 		}
 
 		[Test]
