@@ -15,7 +15,7 @@ namespace GpsTest
 	/// Main screen. It reads the GPS through the Gps class or GPSdirect, writes track rows to the
 	/// local Data table on turn, distance and timer, and uploads them from a background thread.
 	/// </summary>
-	public class Form1 : FormBase
+	public class Form1 : Form
 	{
 		private Gps gps = new Gps();
         private string IMEIUredjaja = "";
