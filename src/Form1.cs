@@ -596,7 +596,7 @@ namespace GpsTest
                             // Marks the final row before exit. It is written with din1 "0", unlike
                             // other rows, which carry gpsUkljucen.
                             this.eventIO = 1;
-                            this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja.ToString(), sateliti.ToString(), brzina.ToString().Replace(",", "."), "0");
+                            this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja, sateliti, brzina.ToString().Replace(",", "."), "0");
                         }
                         // Tries to upload everything stored, including the row just written,
                         // before the process ends.
@@ -768,7 +768,7 @@ namespace GpsTest
                                 if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
                                 {
                                     zadnjiKutKretanja = position.Heading;
-                                    this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja.ToString(), sateliti.ToString(), brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
+                                    this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja, sateliti, brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
                                     Other.upisLog("EVENT: angle > 15");
                                 }
                             }
@@ -784,9 +784,9 @@ namespace GpsTest
                         // kilometres from any real fix. So the first fix with three or more
                         // satellites always writes a point here and seeds both references. The
                         // threshold is 0.25 km (250 m).
-                        if (distance(latitudaUpisa, longitudaUpisa, latituda, longituda) > 0.25 && gpsUkljucen != 0 && !this.sateliti.ToString().Equals("") && int.Parse(this.sateliti.ToString()) > 2)
+                        if (distance(latitudaUpisa, longitudaUpisa, latituda, longituda) > 0.25 && gpsUkljucen != 0 && !this.sateliti.Equals("") && int.Parse(this.sateliti) > 2)
                         {
-                            this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja.ToString(), sateliti.ToString(), brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
+                            this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja, sateliti, brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
                             Other.upisLog("EVENT: distance > 250 m");
                             latitudaUpisa = latituda;
                             longitudaUpisa = longituda;
@@ -928,7 +928,7 @@ namespace GpsTest
         {
             if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
             {
-                this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja.ToString(), sateliti.ToString(), brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
+                this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja, sateliti, brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
                 Other.upisLog("EVENT: timer1 tick");
             }
         }
@@ -1111,11 +1111,11 @@ namespace GpsTest
                     wrGETURL.Abort();
                     // Any non-empty reply is taken as the object id. An empty reply or a failure
                     // sets konekcijaNaBazu to false and returns "".
-                    if (!sLine.ToString().Equals(""))
+                    if (!sLine.Equals(""))
                     {
                         konekcijaNaBazu = true;
-                        Other.upisLog("Object ID = " + sLine.ToString());
-                        return sLine.ToString();
+                        Other.upisLog("Object ID = " + sLine);
+                        return sLine;
                     }
                 }
             }
@@ -1178,7 +1178,7 @@ namespace GpsTest
                         wrGETURL.Abort();
                         // An empty reply is the only sign of acceptance. Any other reply leaves
                         // the row in the table, to be sent again on the next pass.
-                        if (sLine.ToString().Equals(""))
+                        if (sLine.Equals(""))
                         {
                             konekcijaNaBazu = true;
                             slanjeuBazu = DateTime.Now.ToString();
@@ -1480,16 +1480,16 @@ namespace GpsTest
                     if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
                     {
                         zadnjiKutKretanja = GPSdirect.angle;
-                        this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja.ToString(), sateliti.ToString(), brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
+                        this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja, sateliti, brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
                         Other.upisLog("EVENT: angle > 15");
                     }
                 }
                 this.lblAngle.Text = GPSdirect.angle.ToString("0") + " °";
 
                 //EVENT '3': Upis svakih 100 m
-                if (distance(latitudaUpisa, longitudaUpisa, latituda, longituda) > 0.1 && gpsUkljucen != 0 && !this.sateliti.ToString().Equals("") && int.Parse(this.sateliti.ToString()) > 2)
+                if (distance(latitudaUpisa, longitudaUpisa, latituda, longituda) > 0.1 && gpsUkljucen != 0 && !this.sateliti.Equals("") && int.Parse(this.sateliti) > 2)
                 {
-                    this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja.ToString(), sateliti.ToString(), brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
+                    this.upisUDatoteku(DotNetToUnix(DateTime.Now).ToString(), latituda.ToString().Replace(",", "."), longituda.ToString().Replace(",", "."), Math.Round(visina, 0).ToString(), kutKretanja, sateliti, brzina.ToString().Replace(",", "."), gpsUkljucen.ToString());
                     Other.upisLog("EVENT: distance > 100 m");
                     latitudaUpisa = latituda;
                     longitudaUpisa = longituda;
