@@ -893,7 +893,7 @@ namespace GpsTest
                 OpenNETCF.Tapi.Line line = tapi.CreateLine(0, OpenNETCF.Tapi.LINEMEDIAMODE.INTERACTIVEVOICE, OpenNETCF.Tapi.LINECALLPRIVILEGE.MONITOR);
                 byte[] data = new byte[512];
                 // The first four bytes tell the call how large the buffer is (512 bytes).
-                BitConverter.GetBytes(512).CopyTo(data, 0);
+                BitConverter.GetBytes(data.Length).CopyTo(data, 0);
                 int ret = OpenNETCF.Tapi.CellTSP.lineGetGeneralInfo(line.hLine, data);
 
                 if (ret != 0)
