@@ -763,7 +763,7 @@ namespace GpsTest
                             // once a fix is held. The difference is taken around the circle, so
                             // 355° against 5° counts as 10°.
                             this.kutKretanja = position.Heading.ToString();
-                            if (Math.IEEERemainder(zadnjiKutKretanja - position.Heading, 360) > 15 || Math.IEEERemainder(zadnjiKutKretanja - position.Heading, 360) < -15)
+                            if (Math.Abs(Math.IEEERemainder(zadnjiKutKretanja - position.Heading, 360)) > 15)
                             {
                                 if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
                                 {
@@ -1475,7 +1475,7 @@ namespace GpsTest
                 visina = GPSdirect.altitude;
                 this.lblAltitude.Text = visina.ToString("0") + " m";
                 this.kutKretanja = GPSdirect.angle.ToString();
-                if (Math.IEEERemainder(zadnjiKutKretanja - GPSdirect.angle, 360) > 15 || Math.IEEERemainder(zadnjiKutKretanja - GPSdirect.angle, 360) < -15)
+                if (Math.Abs(Math.IEEERemainder(zadnjiKutKretanja - GPSdirect.angle, 360)) > 15)
                 {
                     if (latituda != 0 && longituda != 0 && gpsUkljucen != 0)
                     {
